@@ -31,7 +31,10 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung
         public DokumentenverwaltungToolbarConfig()
         {
             // The Add order is the toolbar order: document group, separator, folder group,
-            // separator, search, export.
+            // separator, search, export. The children are listed once their group exists, since
+            // each child's getter reads its group as parent.
+            Dokument.Children = new List<Services.BaseClasses.CustomizableBaseItem>(){DokumentErfassen, DokumentAusVorlage, DokumentBearbeiten, DokumentOeffnen, DokumentLoeschen};
+            Ordner.Children = new List<Services.BaseClasses.CustomizableBaseItem>() { OrdnerErstellen, OrdnerUmbenennen, OrdnerLoeschen };
             Add(Dokument);
             Add(DokumentSeparator);
 
@@ -42,7 +45,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung
             Add(Exportieren);
         }
 
-        public ToolbarItem Dokument => this._dokument ?? (this._dokument = new ToolbarItem(Module, true, "Adresse", null) { Children = new List<Services.BaseClasses.CustomizableBaseItem>(){DokumentErfassen, DokumentAusVorlage, DokumentBearbeiten, DokumentOeffnen, DokumentLoeschen}});
+        public ToolbarItem Dokument => this._dokument ?? (this._dokument = new ToolbarItem(Module, true, "Adresse", null));
         /// <summary>
         /// Each child entry passes its group entry as parent, and the group lists its children in
         /// this same order.
@@ -58,7 +61,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung
         /// </summary>
         public ToolbarItem DokumentSeparator => this._dokumentSeparator ?? (this._dokumentSeparator = new ToolbarItem(Module, true, "-- Trennlinie --", null));
 
-        public ToolbarItem Ordner => this._ordner ?? (this._ordner = new ToolbarItem(Module, true, "Ordner", null) { Children = new List<Services.BaseClasses.CustomizableBaseItem>() { OrdnerErstellen, OrdnerUmbenennen, OrdnerLoeschen } });
+        public ToolbarItem Ordner => this._ordner ?? (this._ordner = new ToolbarItem(Module, true, "Ordner", null));
         public ToolbarItem OrdnerErstellen => this._ordnerErstellen ?? (this._ordnerErstellen = new ToolbarItem(Module, true, "Ordner erstellen", this.Ordner, true));
         public ToolbarItem OrdnerUmbenennen => this._ordnerUmbenennen ?? (this._ordnerUmbenennen = new ToolbarItem(Module, false, "Ordner umbenennen", this.Ordner, true));
         public ToolbarItem OrdnerLoeschen => this._ordnerLoeschen ?? (this._ordnerLoeschen = new ToolbarItem(Module, false, "Ordner löschen", this.Ordner, true));

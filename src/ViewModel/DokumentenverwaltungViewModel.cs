@@ -14,7 +14,7 @@ using Rendazo.MeinGeld.Services.PocoEntities.Interface;
 using Rendazo.Utils.Classes;
 using Rendazo.Utils.Interfaces;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
