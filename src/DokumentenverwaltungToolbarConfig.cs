@@ -45,7 +45,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung
             Add(Exportieren);
         }
 
-        public ToolbarItem Dokument => this._dokument ?? (this._dokument = new ToolbarItem(Module, true, "Adresse", null));
+        public ToolbarItem Dokument => this._dokument ?? (this._dokument = new ToolbarItem(Module, true, "Dokument", null));
         /// <summary>
         /// Each child entry passes its group entry as parent, and the group lists its children in
         /// this same order.
