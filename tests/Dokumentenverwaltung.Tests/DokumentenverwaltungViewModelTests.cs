@@ -3,8 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Windows.Threading;
 using Rendazo.MeinGeld.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.MeinGeld.Modules.Dokumentenverwaltung;
 using Rendazo.MeinGeld.Modules.Dokumentenverwaltung.ViewModel;
 using Rendazo.MeinGeld.Services;
+using Rendazo.MeinGeld.Services.BaseClasses;
 using Rendazo.MeinGeld.Services.PocoEntities;
 using Unity;
 using Xunit;
@@ -57,6 +59,15 @@ namespace Dokumentenverwaltung.Tests
             _viewModel.OrdnerControlViewModel.SelectedOrdner = _vertraege;
 
             Assert.Equal(new[] { _mietvertrag }, _viewModel.TableViewModel.Dokumente);
+        }
+
+        [Fact]
+        public void ToolbarGroupsListTheirEntriesInOrder()
+        {
+            DokumentenverwaltungToolbarConfig toolbar = _viewModel.ToolbarConfig;
+
+            Assert.Equal(new CustomizableBaseItem[] { toolbar.DokumentErfassen, toolbar.DokumentAusVorlage, toolbar.DokumentBearbeiten, toolbar.DokumentOeffnen, toolbar.DokumentLoeschen }, toolbar.Dokument.Children);
+            Assert.Equal(new CustomizableBaseItem[] { toolbar.OrdnerErstellen, toolbar.OrdnerUmbenennen, toolbar.OrdnerLoeschen }, toolbar.Ordner.Children);
         }
 
         [Fact]
