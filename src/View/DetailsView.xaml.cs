@@ -30,7 +30,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung.View
 
         /// <summary>
         /// Same handling for the keyword overview, but for height changes and the horizontal
-        /// KeywordPlitter.
+        /// KeywordSplitter.
         /// </summary>
         private void DocumentKeywordView_OnSizeChanged(object sender, SizeChangedEventArgs e)
         {
@@ -41,7 +41,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung.View
             if (!e.HeightChanged)//Änderung in y
                 return;
 
-            viewModel.SetKeywordSplitterPosition(ActualHeight, e.NewSize.Height, KeywordPlitter.ActualHeight);
+            viewModel.SetKeywordSplitterPosition(ActualHeight, e.NewSize.Height, KeywordSplitter.ActualHeight);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung.View
                 return;
             // Heights are measured against the inner Grid, not the whole view, because the toolbar
             // row sits above that grid.
-            viewModel.SetTableSplitterPosition(Grid.ActualHeight, e.NewSize.Height, TableSpliiter.ActualHeight);
+            viewModel.SetTableSplitterPosition(Grid.ActualHeight, e.NewSize.Height, TableSplitter.ActualHeight);
         }
 
         public void CreateAutomationIds()
