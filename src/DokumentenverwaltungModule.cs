@@ -72,7 +72,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung
 
             // These two commands are registered in the constructor, so they can reach this module
             // before it has ever been activated.
-            MainCommands.ActivateDokumentenverwaltungByDokumentCommand.RegisterCommand(new DelegateCommand<Dokument>(ActiveDokumentenverwaltungByDokument_Execute));
+            MainCommands.ActivateDokumentenverwaltungByDokumentCommand.RegisterCommand(new DelegateCommand<Dokument>(ActivateDokumentenverwaltungByDokument_Execute));
             MainCommands.CreateNewDokumentCommand.RegisterCommand(new DelegateCommand<object>(CreateNewDokument_Execute));
         }
 
@@ -80,7 +80,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung
         /// The module is activated first and only then is the document selected. A null document
         /// just activates the module.
         /// </summary>
-        private void ActiveDokumentenverwaltungByDokument_Execute(Dokument obj)
+        private void ActivateDokumentenverwaltungByDokument_Execute(Dokument obj)
         {
             if (!IsActive)
                 IsActive = true;
