@@ -254,7 +254,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung.ViewModel
       }
     }
 
-    private void OnNotificationBufferChanged(object arg1, IEnumerable<int> arg2)
+    private void OnNotificationBufferChanged(object sender, IEnumerable<int> keys)
     {
       // While the view is inactive, refresh work is queued through StoreAction instead of running,
       // and it is replayed later. When the callback arrives off the UI thread, it is marshalled at
@@ -277,7 +277,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung.ViewModel
     }
     #endregion
 
-    #region Memebers
+    #region Members
     private NotificationBuffer<int> _notificationBuffer;
     private readonly DocumentValidationManager _validationManager;
     private bool _disableValidation;
@@ -535,8 +535,8 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung.ViewModel
         // to 0.52. When the measured part fills the whole height, the divisor is zero; double
         // division then yields infinity or NaN instead of throwing, so the callers filter those
         // values.
-        double ratioHeight = actualHeight - height - splitterHeight;
-        double ratioSplitterHeight = (height + splitterHeight) / ratioHeight;
+        double remainingHeight = actualHeight - height - splitterHeight;
+        double ratioSplitterHeight = (height + splitterHeight) / remainingHeight;
         return Math.Round(ratioSplitterHeight, 2);
       }
       catch (Exception)
