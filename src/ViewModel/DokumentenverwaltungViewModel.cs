@@ -272,7 +272,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung.ViewModel
       }
       else
       {
-        StoreAction(new StoreActionInfo(new Action(HandleObjectSetChanged)), true);
+        StoreAction(new StoreActionInfo(HandleObjectSetChanged), true);
       }
     }
     #endregion
@@ -408,8 +408,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung.ViewModel
         // places; tiny layout jitter would otherwise rewrite the user config on every resize.
         if (Math.Abs(FolderSplitterPosition.Value - position) > 0.01)
         {
-          GridLength gridLength = new GridLength(position, GridUnitType.Star);
-          FolderSplitterPosition = gridLength;
+          FolderSplitterPosition = new GridLength(position, GridUnitType.Star);
         }
       }
       catch (Exception)
@@ -437,8 +436,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung.ViewModel
 
         if (Math.Abs(TableSplitterPosition.Value - position) > 0.01)
         {
-          GridLength gridLength = new GridLength(position, GridUnitType.Star);
-          TableSplitterPosition = gridLength;
+          TableSplitterPosition = new GridLength(position, GridUnitType.Star);
         }
       }
       catch (Exception)
@@ -461,8 +459,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung.ViewModel
 
         if (Math.Abs(PreviewSplitterPosition.Value - position) > 0.01)
         {
-          GridLength gridLength = new GridLength(position, GridUnitType.Star);
-          PreviewSplitterPosition = gridLength;
+          PreviewSplitterPosition = new GridLength(position, GridUnitType.Star);
         }
       }
       catch (Exception)
@@ -485,8 +482,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung.ViewModel
 
         if (Math.Abs(KeywordSplitterPosition.Value - position) > 0.01)
         {
-          GridLength gridLength = new GridLength(position, GridUnitType.Star);
-          KeywordSplitterPosition = gridLength;
+          KeywordSplitterPosition = new GridLength(position, GridUnitType.Star);
         }
       }
       catch (Exception)
@@ -810,7 +806,7 @@ namespace Rendazo.MeinGeld.Modules.Dokumentenverwaltung.ViewModel
         }
         else
         {
-          StoreAction(new StoreActionInfo(new Action(HandleDokumentInOrdnerObjectSetChanged)), true);
+          StoreAction(new StoreActionInfo(HandleDokumentInOrdnerObjectSetChanged), true);
         }
       }
     }
